@@ -12,7 +12,6 @@ namespace mm50PlgHgCopy
         internal int mmStatus = 0;
 
         private mm50simple.mm団体 x団体 = null;
-        private DateTime x健診年度 = new DateTime();
         private DataTable dt年度 = null;
 
         public FormMain()
@@ -23,7 +22,6 @@ namespace mm50PlgHgCopy
         private void FormMain_Load(object sender, EventArgs e)
         {
             x団体 = mmActivePlugin.xActive団体;
-            x健診年度 = mmActivePlugin.x健診年度;
             this.Text = mmActivePlugin.タイトル;
             try
             {
@@ -31,7 +29,7 @@ namespace mm50PlgHgCopy
                 dt年度.Columns.Add("選択", typeof(bool)).SetOrdinal(0);
                 foreach (DataRow r in dt年度.Rows)
                 {
-                    r["選択"] = Convert.ToInt32(r["年度"]) == x健診年度.Year;
+                    r["選択"] = Convert.ToInt32(r["年度"]) == mmActivePlugin.x健診年度.Year;
                 }
                 dgv年度.DataSource = dt年度;
                 dgv年度.Columns["年度"].ReadOnly = true;
