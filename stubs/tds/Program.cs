@@ -159,11 +159,12 @@ static class Tds
     {
         w.Write((byte)0x81);
         w.Write((ushort)rd.FieldCount);
+        int[] sizes = new int[rd.FieldCount];
         for (int i = 0; i < rd.FieldCount; i++)
         {
             w.Write(0);
             w.Write((ushort)1);
-            int size = IntSize(rd.GetFieldType(i));
+            int size = sizes[i] = IntSize(rd.GetFieldType(i));
             if (size > 0) w.Write(new byte[] { 0x26, (byte)size });
             else w.Write(new byte[] { 0xE7, 0x40, 0x1F, 0x09, 0x04, 0xD0, 0x00, 0x34 });
             BVarChar(w, rd.GetName(i));
@@ -175,7 +176,7 @@ static class Tds
             w.Write((byte)0xD1);
             for (int i = 0; i < rd.FieldCount; i++)
             {
-                int size = IntSize(rd.GetFieldType(i));
+                int size = sizes[i];
                 if (rd.IsDBNull(i))
                 {
                     if (size > 0) w.Write((byte)0); else w.Write((ushort)0xFFFF);
