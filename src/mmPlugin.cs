@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using System.Data.Sql;
-using System.Data.SqlClient;
 
 namespace mm50PlgHgCopy
 {
@@ -21,7 +19,6 @@ namespace mm50PlgHgCopy
         }
         public override void doShow(mm50simple.mmPluginParameter pa)
         {
-            DateTime yy年度 = pa.健診年度 ;
             // The cast throws if the host passes anything other than a Form as the parent.
             System.Windows.Forms.Form frm親Form = (System.Windows.Forms.Form)pa.親フォーム ;
 
