@@ -1,9 +1,5 @@
 using System;
-using System.Linq;
-using System.Data.SqlClient;
-using System.Windows.Forms;
 
-using X = Norrevo.Multimarker.Utils.mm50DllUtils;
 namespace mm50PlgHgCopy
 {
     internal static class mmHgUtil
@@ -38,12 +34,10 @@ where
 ";
             // The zero-padded id names the per-organisation view, e.g. id 7 gives
             // "mm50_d007_前年度_v".
-            string sp =$"mm50_d{dn.id:000}_前年度_v";
-            sql = sql
+            return sql
                 .Replace("{table_判定}", dn.Tables.sql判定結果)
                 .Replace("{table_連携}", dn.Tables.sql保健指導連携データ)
-                .Replace("{table_前年度}", sp);
-            return sql;
+                .Replace("{table_前年度}", $"mm50_d{dn.id:000}_前年度_v");
         }
     }
 }
