@@ -118,7 +118,6 @@ inner join
 on 
     {table_連携}.[保健指導_健診データ番号] = mmHo.[保健指導_健診データ番号];
 ";
-            List<string> sqls;
             // Both lists come from the same dictionary keys, so every target column in the SET
             // list has a matching alias in the CTE select.
             string sqlUpdateCols = string.Join( "," + Environment.NewLine, keyValues.Keys.Select( s => string.Format( "[{0}] = mmHo.[{1}]", s, s )).ToArray());
@@ -128,9 +127,9 @@ on
             updateStmt = updateStmt.Replace( "{update_vals}", sqlUpdateVals )
                 .Replace( "{update_cols}", sqlUpdateCols );
 
-             // The order matters: delete, insert key rows, fill them, then apply the previous-year
-             // statement to the rows just written.
-             sqls = new List<string>
+            // The order matters: delete, insert key rows, fill them, then apply the previous-year
+            // statement to the rows just written.
+            var sqls = new List<string>
             {
                 sqlDelete,
                 insertStmt,
@@ -166,7 +165,7 @@ on
         {
             // The year list is built from ints, so only digits, minus signs and commas go into the
             // SQL.
-            string sql = sqlCommand
+            return sqlCommand
                 .Replace("{table_健診データ}", dn.Tables.sql健診データ)
                 .Replace("{table_保健指導一覧_v}", mm50TableNamesXXX.sql保健指導一覧_v(dn.Tables保健指導))
                 .Replace("{table_保健指導}", dn.Tables保健指導.sql保健指導)
@@ -175,8 +174,6 @@ on
                 .Replace("{table_保健指導途中終了}", dn.Tables保健指導.sql保健指導途中終了)
                 .Replace("{table_連携}", dn.Tables.sql保健指導連携データ)
                 .Replace("{年度一覧}", string.Join(",", yy.Select(y => y.ToString()).ToArray()));
-            return sql;
-           
         }
         /// <summary>
         /// Lists every fiscal year in the guidance view with its row count, newest year first.
@@ -194,8 +191,7 @@ order by  [健診年度] desc
 ";
 
             stmt = stmt.Replace("{table_保健指導一覧_v}", mm50TableNamesXXX.sql保健指導一覧_v(dn.Tables保健指導));
-            DataTable dt = mm40Database.doSqlQuery( stmt );
-            return dt;
+            return mm40Database.doSqlQuery( stmt );
         }
     }
 }
