@@ -149,7 +149,7 @@ on
                         // Placeholders are filled per statement, including the one from mmHgUtil.
                         // An empty yy gives "in ()", which SQL Server rejects, and the whole copy
                         // rolls back.
-                        string sql = replaceSqlVariants(s, dn, yy);
+                        string sql = replaceSqlPlaceholders(s, dn, yy);
                         var cmd = new SqlCommand(sql, con);
                         cmd.CommandTimeout = 1200;
                         cmd.ExecuteNonQuery();
@@ -161,7 +161,7 @@ on
             }
         }
 
-        private static string replaceSqlVariants( string sqlCommand, mm団体 dn, List<int> yy)
+        private static string replaceSqlPlaceholders( string sqlCommand, mm団体 dn, List<int> yy)
         {
             // The year list is built from ints, so only digits, minus signs and commas go into the
             // SQL.
